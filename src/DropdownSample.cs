@@ -1,0 +1,23 @@
+using UnityEngine;
+using TMPro;
+
+public class DropdownSample : MonoBehaviour
+{
+    [SerializeField]
+    private TextMeshProUGUI text;
+    [SerializeField]
+    private TMP_Dropdown dropdownWithoutPlaceholder;
+    [SerializeField]
+    private TMP_Dropdown dropdownWithPlaceholder;
+
+    public void OnButtonClick()
+    {
+        // A value of -1 means the placeholder dropdown has no selection, so the error text is
+        // shown.
+        text.text = dropdownWithPlaceholder.value > -1
+            ? "Selected values:\n"
+            + dropdownWithoutPlaceholder.value + " - "
+            + dropdownWithPlaceholder.value
+            : "Error: Please make a selection";
+    }
+}

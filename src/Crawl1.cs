@@ -61,7 +61,7 @@ public class Crawl1 : EnemyBase
 
     IEnumerator FireLoop()
     {
-        Fire(2);
+        Fire(2, null);
 
         yield return new WaitForSeconds(1f);
 

@@ -1,0 +1,26 @@
+using System;
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Runs the example program, the game's start, on typed commands and returns what it printed.</summary>
+public static class Play
+{
+    public static string Run(string commands)
+    {
+        var output = new StringWriter();
+        var console = Console.Out;
+        Console.SetOut(output);
+        try { new Game().Play(new StringReader(commands)); }
+        finally { Console.SetOut(console); }
+        return output.ToString();
+    }
+
+    /// <summary>The text of the last "show" for the given line start, e.g. "HP: ".</summary>
+    public static string Last(string output, string start)
+    {
+        int at = output.LastIndexOf("\n" + start, StringComparison.Ordinal);
+        return at < 0 ? null : output.Substring(at + 1).Split('\n')[0];
+    }
+}

@@ -24,3 +24,10 @@ public static class Play
         return at < 0 ? null : output.Substring(at + 1).Split('\n')[0];
     }
 }
+
+public static class Scene
+{
+    /// <summary>The first live component of a type in the running scenes.</summary>
+    public static T Find<T>() where T : class =>
+        System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.Select(UnityEngine.Engine.Objects, o => o.GetComponent<T>()), c => c != null);
+}

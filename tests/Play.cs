@@ -7,12 +7,20 @@ using Xunit;
 /// <summary>Runs the example program, the game's start, on typed commands and returns what it printed.</summary>
 public static class Play
 {
-    public static string Run(string commands)
+    static Game game;
+
+    /// <summary>Starts the program anew and runs the commands.</summary>
+    public static string Run(string commands) => More(commands, game = new Game());
+
+    /// <summary>Runs more commands in the running program.</summary>
+    public static string More(string commands) => More(commands, game);
+
+    static string More(string commands, Game current)
     {
         var output = new StringWriter();
         var console = Console.Out;
         Console.SetOut(output);
-        try { new Game().Play(new StringReader(commands)); }
+        try { current.Play(new StringReader(commands)); }
         finally { Console.SetOut(console); }
         return output.ToString();
     }

@@ -166,7 +166,10 @@ public partial class Game
                 }
         }
         buttons.RemoveAll(b => b.button == null);
-        Console.WriteLine("buttons: " + string.Join(", ", buttons.Where(b => b.button.activeInHierarchy).Select(b => b.button.name)));
+        var names = buttons.Where(b => b.button.activeInHierarchy).Select(b => b.button.name).ToList();
+        if (gm != null && gm.ObjScriptEdit.gameObject.activeSelf)
+            for (int i = 1; i <= Content.childCount; i++) names.AddRange(new[] { "Delete " + i, "Indent " + i, "Outdent " + i });
+        Console.WriteLine("buttons: " + string.Join(", ", names));
         foreach (var go in Engine.Objects.Where(o => o.activeInHierarchy && o.tag != "Untagged"))
         {
             var obj = go.GetComponent<ObjScript>();

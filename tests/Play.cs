@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -35,7 +36,9 @@ public static class Play
 
 public static class Scene
 {
-    /// <summary>The first live component of a type in the running scenes.</summary>
+    /// <summary>The first component of a type in the scenes' objects, active or not (prefabs left out).</summary>
     public static T Find<T>() where T : class =>
-        System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.Select(UnityEngine.Engine.Objects, o => o.GetComponent<T>()), c => c != null);
+        UnityEngine.Engine.Objects.Where(o => Root(o.transform).name != "Prefabs").Select(o => o.GetComponent<T>()).FirstOrDefault(c => c != null);
+
+    static UnityEngine.Transform Root(UnityEngine.Transform t) => t.parent == null ? t : Root(t.parent);
 }

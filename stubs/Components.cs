@@ -32,7 +32,8 @@ namespace UnityEngine
     }
 
     /// <summary>The clips, and which clip each parameter plays: a trigger by its name, a bool by its
-    /// name when it turns true and by "!" and its name when it turns false.</summary>
+    /// name when it turns true and by "!" and its name when it turns false. A bool's clip plays as on
+    /// a layer of its own: it sends its event and leaves the playing clip running.</summary>
     public class RuntimeAnimatorController : Object
     {
         public AnimationClip[] animationClips = new AnimationClip[0];
@@ -55,7 +56,7 @@ namespace UnityEngine
         {
             bools.TryGetValue(name, out bool old);
             bools[name] = value;
-            if (old != value) Play(value ? name : "!" + name);
+            if (old != value) Play(value ? name : "!" + name, true);
         }
         /// <summary>Back to the first state with every parameter cleared.</summary>
         public void Rebind()
@@ -76,16 +77,15 @@ namespace UnityEngine
                 if (next != null) Begin(next);
             }
         }
-        void Play(string parameter)
+        void Play(string parameter, bool layer = false)
         {
             if (runtimeAnimatorController != null && runtimeAnimatorController.plays.TryGetValue(parameter, out var clip))
-                Begin(clip);
+                Begin(clip, layer);
         }
-        void Begin(AnimationClip clip)
+        void Begin(AnimationClip clip, bool layer = false)
         {
             if (clip.onlyIf != null && (integers.TryGetValue(clip.onlyIf, out int v) ? v : 0) >= clip.below) return;
-            playing = clip;
-            playTime = 0;
+            if (!layer) (playing, playTime) = (clip, 0);
             if (clip.Event != null) Engine.Send(gameObject, clip.Event);
         }
     }

@@ -39,7 +39,7 @@ public class BulletScript : MonoBehaviour
         if (DoTrace)
         {
             Vector3 toPlayer = GameManager.instance.Player.transform.position - transform.position;
-            transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.LookRotation(toPlayer, Vector3.up), 2 * Time.deltaTime);
+            transform.rotation = Quaternion.LookRotation(toPlayer, Vector3.up);
         }
 
         float step = Speed * Time.deltaTime;

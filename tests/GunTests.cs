@@ -50,7 +50,7 @@ public class GunTests
     }
 
     [Fact]
-    public void BulletsDamageObjectsAndThePlayerAndMissilesTurnToThePlayer()
+    public void BulletsDamageObjectsAndThePlayerAndMissilesHomeOnThePlayer()
     {
         // The bullet leaves the muzzle toward the block under the crosshair: 10 damage less defence 2.
         Assert.Contains("Obj Obj at (0.0, 0.0, 4.9), health 22/30",
@@ -59,11 +59,7 @@ public class GunTests
         var enemies = "click Sandbox\nwait 0.1\npress E\ndrag inventory:{0} hotbar:3\npress E\n" + Place;
         Assert.Contains("HP: 98 / 100", Run(string.Format(enemies, 1) + "wait 5.5\nshow"));
 
-        Run(string.Format(enemies, 3) + "wait 5.3");
-        var missile = Engine.Objects.Single(o => o.activeInHierarchy && o.name == "Missile(Clone)").transform;
-        var toPlayer = (GameManager.instance.Player.transform.position - missile.position).normalized;
-        float before = Vector3.Dot(missile.forward, toPlayer);
-        Engine.Frame(Game.FrameTime);
-        Assert.True(Vector3.Dot(missile.forward, toPlayer) > before);
+        // Drone2's missile homes on the player: 20 damage.
+        Assert.Contains("HP: 80 / 100", Run(string.Format(enemies, 3) + "wait 6\nshow"));
     }
 }

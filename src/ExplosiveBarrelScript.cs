@@ -50,8 +50,10 @@ public class ExplosiveBarrelScript : MonoBehaviour
                 float damage = (hit.transform.position - transform.position).sqrMagnitude; // distance squared
 
                 // Damage is (r² - d²) cast to int, then doubled. With radius 12.5 at distance 5,
-                // 156.25 - 25 truncates to 131, which gives 262.
-                GameManager.instance.GetDamage((int)(explosionRadius*explosionRadius - damage)*2);
+                // 156.25 - 25 truncates to 131, which gives 262. The sphere also finds a player whose
+                // box reaches in while its centre is farther than the radius: that takes 0, not a
+                // negative hit that heals.
+                GameManager.instance.GetDamage(Mathf.Max(0, (int)(explosionRadius*explosionRadius - damage)*2));
             }
 
             if (hit.gameObject.tag.Equals("Obj"))

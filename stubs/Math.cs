@@ -134,6 +134,7 @@ namespace UnityEngine
     {
         public const float Deg2Rad = (float)Math.PI / 180, Rad2Deg = 180 / (float)Math.PI;
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
+        public static int Max(int a, int b) => Math.Max(a, b);
         public static float Sqrt(float f) => (float)Math.Sqrt(f);
     }
 

@@ -122,7 +122,9 @@ public partial class Game
         {
             var piece = Make("Debris", debris.transform, new Vector3(x, 0, 0));
             Box(piece, new Vector3(0.3f, 0.3f, 0.3f));
-            piece.AddComponent<Rigidbody>();
+            // The light lid in the middle is thrown high and lands hard; the heavy staves beside it
+            // land softly.
+            piece.AddComponent<Rigidbody>().mass = x == 0 ? 1 : 20;
             var script = piece.AddComponent<DebrisScript>();
             script.debrisSounds = clips;
             script.audioSource = piece.AddComponent<AudioSource>();

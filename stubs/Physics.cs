@@ -1,5 +1,6 @@
 // Stand-in for Unity: axis-aligned box colliders, rays, sphere checks, the character controller
-// and rigid bodies that move in straight lines under gravity until a box stops them.
+// and rigid bodies that move in straight lines under gravity until a box stops them, and slow
+// down while they rest on one.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -142,9 +143,11 @@ namespace UnityEngine
                 var box = body.GetComponent<Collider>();
                 if (box == null) { body.transform.position += body.velocity * dt; continue; }
                 var now = new HashSet<Collider>();
+                bool resting = false;
                 Sweep(box, body.velocity * dt, (other, axis) =>
                 {
                     now.Add(other);
+                    resting |= axis == 1 && body.velocity.y < 0;
                     var otherBody = other.GetComponent<Rigidbody>();
                     var relative = body.velocity - (otherBody?.velocity ?? Vector3.zero);
                     body.velocity[axis] = 0;
@@ -153,6 +156,13 @@ namespace UnityEngine
                     Engine.Send(other.gameObject, "OnCollisionEnter", new Collision { relativeVelocity = -relative });
                 });
                 body.touching = now;
+                // Friction as of Unity's default material (0.6): a body on a box slides to a stop.
+                var slide = new Vector3(body.velocity.x, 0, body.velocity.z);
+                if (resting && slide.magnitude > 0)
+                {
+                    slide *= System.Math.Max(0, 1 - 0.6f * 9.81f * dt / slide.magnitude);
+                    body.velocity = new Vector3(slide.x, body.velocity.y, slide.z);
+                }
             }
         }
     }

@@ -213,8 +213,9 @@ public partial class Game
         go.GetComponent<ObjScript>().Defence = 3;
         Make("Model", go.transform).AddComponent<Animator>();
         script.LaserBeam = Clip("Laser beam");
-        // The emitters lean forward so that each sweep runs from the boss's feet out past 30 units.
-        var head = Make("Head", go.transform, new Vector3(0, 2, 0));
+        // The emitters lean forward so that each sweep runs from the boss's feet out past 30 units;
+        // the head sits before the body, so the beams never cross the boss's own box.
+        var head = Make("Head", go.transform, new Vector3(0, 2, 1.2f));
         head.transform.localRotation = Quaternion.Euler(-55, 0, 0);
         foreach (var x in new[] { -0.8f, 0, 0.8f })
         {

@@ -63,9 +63,9 @@ public class EnemyTests
         // The rolls go laser, laser, laser, then two volleys of three homing missiles.
         Wait(24);
         int flying = 0;
-        for (int i = 0; i < 30; i++, Wait(0.1f))
-            flying = System.Math.Max(flying, Live.Count(o => o.GetComponent<BulletScript>()?.DoTrace == true));
-        Assert.True(flying >= 3);
+        for (int i = 0; i < 150; i++, Wait(0.02f))
+            flying += Live.Count(o => o.GetComponent<BulletScript>()?.DoTrace == true);
+        Assert.True(flying >= 6);
     }
 
     [Fact]

@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using static Play;
+using static Scene;
 
 /// <summary>Jobs 23 to 28: enemies placed in the Sandbox, the stadium's waves and the boss bar.</summary>
 public class EnemyTests
@@ -10,7 +11,6 @@ public class EnemyTests
     /// <summary>Sandbox: inventory item N to hotbar 3, placed ahead with the view lowered by the mouse.</summary>
     static string Place(int item, float look = 0.1f) =>
         $"click Sandbox\nwait 0.1\npress E\ndrag inventory:{item} hotbar:3\npress E\npress Alpha3\naxis Mouse Y -1 {look}\npress Mouse0\n";
-    static IEnumerable<GameObject> Live => Engine.Objects.Where(o => o.activeInHierarchy);
     static T One<T>() => Live.Select(o => o.GetComponent<T>()).First(c => c != null);
     static void Wait(float seconds)
     {

@@ -10,7 +10,7 @@ public class GunTests
     /// <summary>Places hotbar slot 3's item on the ground about 5 units ahead.</summary>
     const string Place = "press Alpha3\naxis Mouse Y -1 0.2\npress Mouse0\n";
 
-    static int Live(string name) => Engine.Objects.Count(o => o.activeInHierarchy && o.name == name);
+    static int Live(string name) => Scene.Live.Count(o => o.name == name);
 
     [Fact]
     public void FiringSpendsAmmoAtTheFireDelayAndTheShotgunFiresFivePellets()

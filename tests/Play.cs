@@ -16,12 +16,15 @@ public static class Play
     /// <summary>Runs more commands in the running program.</summary>
     public static string More(string commands) => More(commands, game);
 
-    static string More(string commands, Game current)
+    static string More(string commands, Game current) => Printed(() => current.Play(new StringReader(commands)));
+
+    /// <summary>What the action printed.</summary>
+    public static string Printed(Action action)
     {
         var output = new StringWriter();
         var console = Console.Out;
         Console.SetOut(output);
-        try { current.Play(new StringReader(commands)); }
+        try { action(); }
         finally { Console.SetOut(console); }
         return output.ToString();
     }
@@ -39,6 +42,10 @@ public static class Scene
     /// <summary>The first component of a type in the scenes' objects, active or not (prefabs left out).</summary>
     public static T Find<T>() where T : class =>
         UnityEngine.Engine.Objects.Where(o => Root(o.transform).name != "Prefabs").Select(o => o.GetComponent<T>()).FirstOrDefault(c => c != null);
+
+    /// <summary>The objects active in the scenes.</summary>
+    public static System.Collections.Generic.IEnumerable<UnityEngine.GameObject> Live =>
+        UnityEngine.Engine.Objects.Where(o => o.activeInHierarchy);
 
     static UnityEngine.Transform Root(UnityEngine.Transform t) => t.parent == null ? t : Root(t.parent);
 }

@@ -50,6 +50,7 @@ public class ObjManager : MonoBehaviour
         }
 
         obj.transform.position = position;
+        obj.transform.rotation = prefab.transform.rotation;
         obj.SetActive(true);
         return obj;
     }

@@ -153,7 +153,7 @@ public class ObjScript : MonoBehaviour
                 if (tmp[0].Equals("if"))
                 {
                     //맞았으면 안쪽 명령 실행
-                    if (tmp[1].Equals("hit"))
+                    if (tmp.Length > 1 && tmp[1].Equals("hit"))
                     {
                         if (Gunhit)
                         {
@@ -245,7 +245,8 @@ public class ObjScript : MonoBehaviour
     }
     void fire()
     {
-        GameObject bullet = ObjManager.instance.makeObj(ObjManager.instance.BulletPrf, transform.position + Vector3.forward);
+        GameObject bullet = ObjManager.instance.makeObj(ObjManager.instance.BulletPrf, transform.position + transform.forward);
+        bullet.transform.rotation = transform.rotation;
         BulletScript bulletComponent = bullet.GetComponent<BulletScript>();
         bulletComponent.Damage = 1;
         bulletComponent.isEnemyBullet = true;

@@ -96,6 +96,10 @@ public class ObjectTests
         Run(Script("delay 1", "move 0 1 0") + "wait 1.5");
         Assert.Equal(1, Scene.Find<ObjScript>().transform.position.y, 3);
 
+        // A lone "if" holds no test: the script goes on.
+        Run(Script("if", "move 0 1 0") + "wait 0.2");
+        Assert.InRange(Scene.Find<ObjScript>().transform.position.y, 3, 5);
+
         Run(Script("destroy"));
         Assert.False(Scene.Find<ObjScript>().gameObject.activeSelf);
     }

@@ -42,9 +42,9 @@ public class Crawl1 : EnemyBase
         // but keeps firing.
         if (dirVec.sqrMagnitude > 36)
         {
-            Vector3 dir = dirVec.normalized;
+            Vector3 dir = dirVec.normalized * 3f;
             dir.y = rigid.velocity.y;
-            rigid.velocity = dir * 3f;
+            rigid.velocity = dir;
             anim.SetBool("Walking", true);
         }
         else

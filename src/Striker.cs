@@ -65,18 +65,17 @@ public class Striker : EnemyBase
         }
         else if (dirVec.sqrMagnitude > 12 * 12)//멀어지면
         {
-            Vector3 dir = dirVec.normalized;
-            // Keeps gravity's vertical speed; because it is multiplied by 3 too, Update caps
-            // upward speed above 5.
+            Vector3 dir = dirVec.normalized * 3;
+            // Keeps gravity's vertical speed as it is; Update caps upward speed above 5.
             dir.y = rigid.velocity.y;
-            rigid.velocity = dir * 3;
+            rigid.velocity = dir;
             anim.SetBool("Walking", true);
         }
         else if (dirVec.sqrMagnitude < 7 * 7)//가까우면
         {
-            Vector3 dir = dirVec.normalized;
+            Vector3 dir = - dirVec.normalized * 3;
             dir.y = rigid.velocity.y;
-            rigid.velocity = - dir * 3;
+            rigid.velocity = dir;
             anim.SetBool("Walking", true);
         }
         else

@@ -25,6 +25,10 @@ public class EnemyTests
         Wait(5);
         Assert.InRange(One<Crawl1>().dirVec.magnitude, 5, 6);
         Assert.Equal(90, Hp); // 2 a second since the AI started
+        // Walking while it falls keeps the fall's speed as gravity gives it.
+        One<Crawl1>().transform.position += Vector3.up * 50;
+        Wait(0.5f);
+        Assert.InRange(One<Crawl1>().rigid.velocity.y, -6, 0);
     }
 
     [Fact]
@@ -60,6 +64,11 @@ public class EnemyTests
         Assert.True(striker.laser.All(l => l.enabled) && Hp < 100);
         Wait(8);
         Assert.InRange(striker.dirVec.magnitude, 7, 12);
+        var at = striker.transform.position;
+        striker.transform.position += Vector3.up * 50;
+        Wait(0.5f);
+        Assert.InRange(striker.rigid.velocity.y, -6, 0);
+        (striker.transform.position, striker.rigid.velocity) = (at, Vector3.zero);
         // The rolls go laser, laser, laser, then two volleys of three homing missiles.
         Wait(24);
         int flying = 0;

@@ -69,8 +69,11 @@ public class Gun : MonoBehaviour
 
     private void OnEnable()
     {
-        anim.SetInteger("Ammo", MaxAmmo);
+        anim.SetInteger("Ammo", curAmmo);
         ScopeOn = false;
+        // A pump reload runs on the animation's calls, which stopped when the gun was put away; a
+        // magazine reload still ends by its Invoke.
+        if (isPumpAction) isReloading = false;
         // Delayed by one frame's time so the text is written after setup that runs this frame.
         Invoke("UpdateAmmoText", Time.deltaTime);
     }

@@ -34,6 +34,10 @@ public class GunTests
         // Aiming while the shells go in leaves the reload running.
         output = Run(Shotgun + "hold Mouse0 1\nshow\npress R\nwait 0.1\nshow\nhold Mouse1 0.6\nshow\nwait 0.5\nhold Mouse0 0.1\nshow");
         Assert.Equal(new[] { "3", "4", "5", "4" }, Ammo(output));
+
+        // Put away part-full and mid-reload, the shotgun reloads again when drawn.
+        output = Run(Shotgun + "hold Mouse0 1\npress R\nwait 0.1\npress Alpha1\npress Alpha3\npress R\nwait 3\nshow");
+        Assert.Equal("ammo: 5 / 5", Last(output, "ammo: ").TrimEnd());
     }
 
     static string[] Ammo(string output) =>

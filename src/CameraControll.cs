@@ -30,10 +30,10 @@ public class CameraControll : MonoBehaviour
         Cursor.lockState = CursorLockMode.Locked;
     }
 
-    private void FixedUpdate()
+    private void Update()
     {
-        // Inside FixedUpdate, Time.deltaTime returns the fixed timestep, so sensitivity is applied
-        // per physics step.
+        // Read every frame, so each frame's mouse movement is applied once, scaled by the frame's
+        // time.
         float mouseSensitivity = MouseSensitivity * Time.deltaTime;
 
         if (Scoped) mouseSensitivity *= 0.3f;
@@ -52,8 +52,8 @@ public class CameraControll : MonoBehaviour
 
         if(Recoil_xOffset > 0.2f)
         {
-            // Recoil decays by 5% per step and snaps to zero at 0.2. A kick of 10 takes about 77
-            // steps to settle.
+            // Recoil decays by 5% per frame and snaps to zero at 0.2. A kick of 10 takes about 77
+            // frames to settle.
             Recoil_xOffset *= 0.95f;
         }
         else

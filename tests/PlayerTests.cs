@@ -39,6 +39,11 @@ public class PlayerTests
         var player = GameManager.instance.Player.transform;
         Assert.Equal(1, player.forward.x, 2);
         Assert.Contains("looking (0.0, -1.0", output);
+        // One frame's movement counts at any frame rate.
+        Engine.Axes["Mouse X"] = 1;
+        Engine.Frame(0.01f);
+        Engine.Axes.Remove("Mouse X");
+        Assert.Equal(-System.Math.Sin(Mathf.Deg2Rad), player.forward.z, 3);
         // Recoil kicks the camera up and decays back to nothing.
         Assert.True(GameManager.instance.camcontroll.Recoil_xOffset > 1);
         More("wait 1");

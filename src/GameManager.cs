@@ -142,7 +142,7 @@ public class GameManager : MonoBehaviour
             moveQuickBar(4);
         }
 
-        if(Input.GetKeyDown(KeyCode.Escape))
+        if(Input.GetKeyDown(KeyCode.Escape) && !Paused)
         {
             SetPause(true);
         }
@@ -606,14 +606,14 @@ public class GameManager : MonoBehaviour
 
             }
         }
-        curHealthBarTargetBoss = BossList[targetIndex].GetComponent<ObjScript>();
+        if (curHealthBarTargetBoss == null)
+            curHealthBarTargetBoss = BossList[targetIndex].GetComponent<ObjScript>();
 
-        // The bar refreshes only when the nearest boss is within 20 units; otherwise it keeps its
-        // last fill.
+        // The bar moves to the nearest boss when it is within 20 units or the target has gone;
+        // otherwise it keeps its target and last fill.
         if (tempSqrMagnitude < 20 * 20 || curHealthBarTargetBoss.gameObject.activeInHierarchy == false)
         {
-            // Clearing then setting the flag on the same object leaves it true; other bosses keep
-            // any earlier flag.
+            // The flag moves from the old target to the new one.
             curHealthBarTargetBoss.BossHpBarTarget = false;
 
             curHealthBarTargetBoss = BossList[targetIndex].GetComponent<ObjScript>();

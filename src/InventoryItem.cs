@@ -48,6 +48,7 @@ public class InventoryItem : MonoBehaviour,IDragHandler,IBeginDragHandler,IEndDr
         if (transform.parent.gameObject.name.Equals("InventoryBG"))
         {
             transform.SetParent(originalSlot);
+            transform.localPosition = Vector3.zero;
         }
     }
 

@@ -61,12 +61,24 @@ public class ManagerTests
         Assert.Contains("inventory: 1 - | 2 Drone1 | 3 Drone2", output);
         Assert.Equal("panels:", Last(output, "panels: ").TrimEnd());
         Assert.Contains("cursor locked", Last(output, "scene: "));
+
+        // Let go over no slot, an item goes back into its own slot, not onto the background's centre.
+        var slot = GameManager.instance.Hotbar.GetChild(0);
+        GameManager.instance.Inventory.parent.GetChild(0).position = new Vector3(960, 540, 0);
+        var item = slot.GetChild(0).GetComponent<InventoryItem>();
+        var data = new UnityEngine.EventSystems.PointerEventData { pointerDrag = item.gameObject, position = new Vector2(100, 100) };
+        item.OnBeginDrag(data);
+        item.OnDrag(data);
+        item.OnEndDrag(data);
+        More("wait 0.1");
+        Assert.Same(slot, item.transform.parent);
+        Assert.Equal(slot.position, item.transform.position);
     }
 
     [Fact]
     public void PauseFreezesAndResumeRestoresTheCursor()
     {
-        var output = Run("click Sandbox\nwait 0.1\npress Escape\nshow\nclick Resume\nshow\npress E\npress Escape\nclick Resume\nshow");
+        var output = Run("click Sandbox\nwait 0.1\npress Escape\npress Escape\nshow\nclick Resume\nshow\npress E\npress Escape\nclick Resume\nshow");
         Assert.Contains("cursor free; time scale 0", output);
         Assert.Contains("panels: PausePanel", output);
         Assert.Contains("buttons: Resume, Title", output);

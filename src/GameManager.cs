@@ -147,7 +147,7 @@ public class GameManager : MonoBehaviour
             SetPause(true);
         }
 
-        if(Input.GetKeyDown(KeyCode.E))
+        if(Input.GetKeyDown(KeyCode.E) && !Paused)
         {
             // E opens the inventory only from gameplay; it closes only if the inventory is the
             // open panel, not the pause menu or script editor.

@@ -78,7 +78,7 @@ public class ManagerTests
     [Fact]
     public void PauseFreezesAndResumeRestoresTheCursor()
     {
-        var output = Run("click Sandbox\nwait 0.1\npress Escape\npress Escape\nshow\nclick Resume\nshow\npress E\npress Escape\nclick Resume\nshow");
+        var output = Run("click Sandbox\nwait 0.1\npress Escape\npress Escape\nshow\nclick Resume\nshow\npress E\npress Escape\npress E\nclick Resume\nshow");
         Assert.Contains("cursor free; time scale 0", output);
         Assert.Contains("panels: PausePanel", output);
         Assert.Contains("buttons: Resume, Title", output);

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-/// <summary>Jobs 20 to 22: the explosive barrel, its debris and the effects.</summary>
+/// <summary>The explosive barrel, its debris and the effects.</summary>
 public class BarrelTests
 {
     // Barrel A on the ground 11.4 ahead (pitch 9° down), then HG1 aims at its middle.

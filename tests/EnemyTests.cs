@@ -5,7 +5,7 @@ using Xunit;
 using static Play;
 using static Scene;
 
-/// <summary>Jobs 23 to 28: enemies placed in the Sandbox, the stadium's waves and the boss bar.</summary>
+/// <summary>Enemies placed in the Sandbox, the stadium's waves and the boss bar.</summary>
 public class EnemyTests
 {
     /// <summary>Sandbox: inventory item N to hotbar 3, placed ahead with the view lowered by the mouse.</summary>
@@ -72,7 +72,7 @@ public class EnemyTests
         // The rolls go laser, laser, laser, then two volleys of three homing missiles.
         Wait(24);
         int flying = 0;
-        for (int i = 0; i < 150; i++, Wait(0.02f))
+        for (int i = 0; i < 150; i++, Wait(Game.FrameTime))
             flying += Live.Count(o => o.GetComponent<BulletScript>()?.DoTrace == true);
         Assert.True(flying >= 6);
     }

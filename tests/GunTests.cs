@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-/// <summary>Jobs 13 to 16: the guns' fire, reload and scope, and the bullets.</summary>
+/// <summary>The guns' fire, reload and scope, and the bullets.</summary>
 public class GunTests
 {
     const string Shotgun = "click Sandbox\nwait 0.1\npress E\ndrag inventory:5 hotbar:3\npress E\npress Alpha3\nwait 0.1\n";

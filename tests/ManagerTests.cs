@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Play;
 
-/// <summary>Jobs 1 to 7: the title screen, the game manager and its UI.</summary>
+/// <summary>The title screen, the game manager and its UI.</summary>
 public class ManagerTests
 {
     [Fact]

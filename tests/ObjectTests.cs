@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-/// <summary>Jobs 17 to 19: object damage, the script editor and object scripts.</summary>
+/// <summary>Object damage, the script editor and object scripts.</summary>
 public class ObjectTests
 {
     const string PlaceBlock = "click Sandbox\nwait 0.2\npress Alpha1\naxis Mouse Y -1.5 0.2\npress Mouse0\n";

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-/// <summary>Jobs 8 to 12: moving, looking, placing, removing and picking up guns.</summary>
+/// <summary>Moving, looking, placing, removing and picking up guns.</summary>
 public class PlayerTests
 {
     [Fact]

@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>Jobs 29 and 30: the TextMeshPro sample components, run as the example program shows them.</summary>
+/// <summary>The TextMeshPro sample components, run as the example program shows them.</summary>
 public class SampleTests
 {
     [Fact]

@@ -217,7 +217,6 @@ public class GameManager : MonoBehaviour
                 // camera.
                 GameObject NewObj = ObjManager.instance.makeObj(Item.curObj, Vector3.zero);
                 Transform NewTransform = NewObj.transform;
-                Gun gun = NewObj.GetComponent<Gun>();
 
 
                 NewTransform.SetParent(CamTransform);
@@ -249,7 +248,7 @@ public class GameManager : MonoBehaviour
             Death();
 
 
-        HpImage.fillAmount = (float)PlayerCurHealth / (float)PlayerMaxHealth;
+        HpImage.fillAmount = (float)PlayerCurHealth / PlayerMaxHealth;
 
         HpText.text = string.Format("{0} / {1}", PlayerCurHealth, PlayerMaxHealth);
     }
@@ -620,7 +619,7 @@ public class GameManager : MonoBehaviour
 
             curHealthBarTargetBoss.BossHpBarTarget = true;
 
-            BossHpImage.fillAmount = (float)curHealthBarTargetBoss.curHealth / (float)curHealthBarTargetBoss.maxHealth;
+            BossHpImage.fillAmount = (float)curHealthBarTargetBoss.curHealth / curHealthBarTargetBoss.maxHealth;
         }
 
         BossHpImage.transform.parent.gameObject.SetActive(true);

@@ -11,7 +11,7 @@ public class HpBar : MonoBehaviour
     /// </summary>
     public void Damaged(int health, int maxhealth)
     {
-        HealthBar.fillAmount = (float)health / (float)maxhealth;
+        HealthBar.fillAmount = (float)health / maxhealth;
         Timer = 5;
     }
     private void LateUpdate()

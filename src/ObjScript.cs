@@ -84,7 +84,7 @@ public class ObjScript : MonoBehaviour
         //보스 체력바면 바 조절
         if(BossHpBarTarget)
         {
-            GameManager.instance.BossHpImage.fillAmount = (float)curHealth/(float)maxHealth;
+            GameManager.instance.BossHpImage.fillAmount = (float)curHealth/maxHealth;
         }
 
         //체력이 0이하면 죽기
@@ -142,7 +142,7 @@ public class ObjScript : MonoBehaviour
                 {
                     if (k == tmp.Length) break;
 
-                    if (float.TryParse(tmp[k], out float testFloat))
+                    if (float.TryParse(tmp[k], out _))
                     {
                         b[k] = true;
                     }

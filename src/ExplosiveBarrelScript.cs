@@ -47,20 +47,20 @@ public class ExplosiveBarrelScript : MonoBehaviour
             // 데미지 부여
             if (hit.gameObject.tag.Equals("Player"))
             {
-                float damage = (hit.transform.position - transform.position).sqrMagnitude; // distance squared
+                float sqrDistance = (hit.transform.position - transform.position).sqrMagnitude;
 
                 // Damage is (r² - d²) cast to int, then doubled. With radius 12.5 at distance 5,
                 // 156.25 - 25 truncates to 131, which gives 262. The sphere also finds a player whose
                 // box reaches in while its centre is farther than the radius: that takes 0, not a
                 // negative hit that heals.
-                GameManager.instance.GetDamage(Mathf.Max(0, (int)(explosionRadius*explosionRadius - damage)*2));
+                GameManager.instance.GetDamage(Mathf.Max(0, (int)(explosionRadius*explosionRadius - sqrDistance)*2));
             }
 
             if (hit.gameObject.tag.Equals("Obj"))
             {
-                float damage = (hit.transform.position - transform.position).sqrMagnitude; // distance squared
+                float sqrDistance = (hit.transform.position - transform.position).sqrMagnitude;
 
-                hit.GetComponent<ObjScript>().GetDamage((int)(explosionRadius * explosionRadius - damage)*2);
+                hit.GetComponent<ObjScript>().GetDamage((int)(explosionRadius * explosionRadius - sqrDistance)*2);
             }
 
             // 연쇄 폭발

@@ -180,8 +180,8 @@ public class Gun : MonoBehaviour
 
         BulletPtr.transform.Rotate(Random.Range(-power, power), Random.Range(-power, power), 0);
 
-        GameObject Fire = ObjManager.instance.makeObj(ObjManager.instance.BulletFireEffectPrf, BulletPoint.position + transform.forward * 0.2f);
-        Fire.transform.rotation = BulletPtr.transform.rotation;
+        GameObject muzzleFlash = ObjManager.instance.makeObj(ObjManager.instance.BulletFireEffectPrf, BulletPoint.position + transform.forward * 0.2f);
+        muzzleFlash.transform.rotation = BulletPtr.transform.rotation;
     }
     /// <summary>
     /// Called from the reload animation; the empty-magazine clip (index 1) is used when curAmmo is

@@ -132,28 +132,28 @@ public class ObjScript : MonoBehaviour
                 curIndent = CommandIndents[i];
 
                 //스페이스바로 배열
-                string[] tmp = Commands[i].Split(' ');
+                string[] words = Commands[i].Split(' ');
 
                 //숫자면 true
-                bool[] b = new bool[tmp.Length];
+                bool[] isNumber = new bool[words.Length];
                 int k = 0;
 
-                while (k < tmp.Length)
+                while (k < words.Length)
                 {
-                    if (k == tmp.Length) break;
+                    if (k == words.Length) break;
 
-                    if (float.TryParse(tmp[k], out _))
+                    if (float.TryParse(words[k], out _))
                     {
-                        b[k] = true;
+                        isNumber[k] = true;
                     }
                     k++;
                 }
 
                 //if문이면
-                if (tmp[0].Equals("if"))
+                if (words[0].Equals("if"))
                 {
                     //맞았으면 안쪽 명령 실행
-                    if (tmp.Length > 1 && tmp[1].Equals("hit"))
+                    if (words.Length > 1 && words[1].Equals("hit"))
                     {
                         if (Gunhit)
                         {
@@ -179,45 +179,45 @@ public class ObjScript : MonoBehaviour
                 }
 
                 //인수가 한개일때
-                if (tmp.Length == 1)
+                if (words.Length == 1)
                 {
                     //경우 1) destroy
-                    if (tmp[0].Equals("destroy"))
+                    if (words[0].Equals("destroy"))
                     {
                         gameObject.SetActive(false);
                     }
                     //경우 2) fire
-                    else if (tmp[0].Equals("fire"))
+                    else if (words[0].Equals("fire"))
                     {
                         fire();
                     }
                 }
                 //인수 2
-                else if (tmp.Length == 2)
+                else if (words.Length == 2)
                 {
                     //경우 1: delay
-                    if (tmp[0].Equals("delay") && b[1])
+                    if (words[0].Equals("delay") && isNumber[1])
                     {
                         // Only this pause lets the pass wait, and a hit registered meanwhile is
                         // still seen by later if lines.
-                        yield return new WaitForSeconds(float.Parse(tmp[1]));
+                        yield return new WaitForSeconds(float.Parse(words[1]));
                     }
                 }
-                else if (tmp.Length == 4)
+                else if (words.Length == 4)
                 {
-                    bool check = b[1] && b[2] && b[3];
+                    bool check = isNumber[1] && isNumber[2] && isNumber[3];
                     //경우 1: move
-                    if (tmp[0].Equals("move") && check)
+                    if (words[0].Equals("move") && check)
                     {
-                        move(float.Parse(tmp[1]), float.Parse(tmp[2]), float.Parse(tmp[3]));
+                        move(float.Parse(words[1]), float.Parse(words[2]), float.Parse(words[3]));
                     }
-                    else if (tmp[0].Equals("scale") && check)
+                    else if (words[0].Equals("scale") && check)
                     {
-                        scale(float.Parse(tmp[1]), float.Parse(tmp[2]), float.Parse(tmp[3]));
+                        scale(float.Parse(words[1]), float.Parse(words[2]), float.Parse(words[3]));
                     }
-                    else if (tmp[0].Equals("rotate") && check)
+                    else if (words[0].Equals("rotate") && check)
                     {
-                        rotate(float.Parse(tmp[1]), float.Parse(tmp[2]), float.Parse(tmp[3]));
+                        rotate(float.Parse(words[1]), float.Parse(words[2]), float.Parse(words[3]));
                     }
                 }
             }
